@@ -52,7 +52,7 @@ internal static class InfinitePaintballDisplayPatch
 [HarmonyPatch]
 internal static class PaintFieldLifetimePatch
 {
-    private static System.Collections.Generic.IEnumerable<MethodBase> TargetMethods()
+    private static IEnumerable<MethodBase> TargetMethods()
     {
         yield return AccessTools.DeclaredMethod(typeof(FieldSkillObject), nameof(FieldSkillObject.Update));
         yield return AccessTools.DeclaredMethod(typeof(FieldSkillObject), nameof(FieldSkillObject.GetInfo));
@@ -112,7 +112,7 @@ internal static class PaintFieldLifetimePatch
 [HarmonyPatch]
 internal static class PaintballDurabilityCallPatch
 {
-    private static System.Collections.Generic.IEnumerable<MethodBase> TargetMethods()
+    private static IEnumerable<MethodBase> TargetMethods()
     {
         yield return AccessTools.DeclaredMethod(typeof(InventoryController), nameof(InventoryController.OnUseSkill));
         yield return AccessTools.DeclaredMethod(typeof(InventoryController), "OnUseSkill_SpawnProjectile");
