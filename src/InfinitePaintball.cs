@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 using System.Reflection.Emit;
+using System.Runtime.CompilerServices;
 using Bifrost.Cooked;
 using HarmonyLib;
 using Mimic;
@@ -123,7 +124,7 @@ internal static class PaintballDurabilityCallPatch
     private static readonly MethodInfo Apply =
         AccessTools.Method(typeof(PaintballDurabilityCallPatch), nameof(ApplyDurability));
 
-    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+    [MethodImpl(MethodImplOptions.NoInlining)]
     private static void ApplyDurability(EquipmentItemElement item, int durability)
     {
         // Only drops are skipped; raising or keeping the same value still goes through.
